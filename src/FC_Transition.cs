@@ -86,8 +86,10 @@ public class FC_Transition : MonoBehaviour
         finishState = (FocusCameraData)notification.data;
         float speed = 2.0f;
         
-        // Only sets tweenVal; Update applies it only while DoTransition is true, which this path
-        // never sets.
+        currentTime = 0f;
+        
+        DoTransition = true;
+        
         iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", 1, "time", speed, "easetype", easeType, "onupdate", "TweeenUpdate"));
     }
 	

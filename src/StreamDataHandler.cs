@@ -47,7 +47,7 @@ using PelteTo;
 			{
 				bool dataExists = false;
 				
-				string fileURL = PathManager.use.localDataDirectory + "\\" + fileName;
+				string fileURL = PathManager.use.localDataDirectory + "/" + fileName;
 
 				if (File.Exists(fileURL))
 				{                       
@@ -97,7 +97,7 @@ using PelteTo;
 				// The downloaded text is cached locally; write failures are ignored.
 				if (ApplicationVariables.isLocal)
 				{
-					string fileURL = PathManager.use.localDataDirectory + "\\" + myCollection.meta.dataFileName;
+					string fileURL = PathManager.use.localDataDirectory + "/" + myCollection.meta.dataFileName;
 					
 					try 
 					{

@@ -179,7 +179,9 @@ namespace PelteTo
 		
 						if (assetLod >= 0) {
 								lodAssetsToLoad.Remove (outAsset);
-						} 
+						} else {
+								outAsset = null;
+						}
 						return outAsset;
 				}
 		
@@ -231,7 +233,7 @@ namespace PelteTo
 						// Reads from the local cache first; any IOException falls through to a web
 						// download.
 						if (ApplicationVariables.isLocal) {
-								string fileURL = PathManager.use.localModelDirectory + "\\" + currentAsset.assetBundleFilename;
+								string fileURL = PathManager.use.localModelDirectory + "/" + currentAsset.assetBundleFilename;
 				
 								if (File.Exists (fileURL)) {
 										Debug.Log ("File is local: " + fileURL);
@@ -326,7 +328,7 @@ namespace PelteTo
 						// so caching never stops loading.
 						if (ApplicationVariables.isLocal) {
 
-								string fileURL = PathManager.use.localModelDirectory + "\\" + currentAsset.assetBundleFilename;
+								string fileURL = PathManager.use.localModelDirectory + "/" + currentAsset.assetBundleFilename;
 				
 								try {
 										using (FileStream fs = new FileStream(fileURL, FileMode.Create, FileAccess.Write, FileShare.Read)) {
@@ -365,11 +367,10 @@ namespace PelteTo
 												Object[] objectList = createBundleRequest.assetBundle.LoadAllAssets(typeof(GameObject));
 												LoadAssetObject = objectList[LoadMethodList[myCollection.collectionName].BundleNumToLoad];	
 												state = State.loading_NonAsync;
+												return;
 										}	
 								}
 			
-								// This runs even after the non-async branch above, so state ends
-								// as loading, not loading_NonAsync.
 								assetBundleRequest = createBundleRequest.assetBundle.LoadAssetAsync (currentAsset.rootObjectName, typeof(GameObject));
 								state = State.loading;
 						} else {				
