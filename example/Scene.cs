@@ -62,7 +62,7 @@ public class Scene
 		}
 	}
 
-	public bool Ended()
+	private bool Ended()
 	{
 		return collection.state == CollectionManager.CACollection.State.ready || collection.state == CollectionManager.CACollection.State.failed;
 	}

@@ -33,7 +33,7 @@ public class CameraTests
 	{
 		Scene scene = new Scene("", "", 0);
 		Post("DoStateTransition", StateTo(new FocusCameraData(new Vector3(4f, 0f, 8f), Quaternion.Euler(new Vector3(0f, 90f, 0f)), 80f), false));
-		// The third frame of half a second applies 1 s: halfway, towards 50, the limit of 80.
+		// The third half-second frame applies 1 s: halfway, and the saved 80 is held to the limit 50.
 		scene.Run(1.5f, 0.5f);
 		AssertView(new Vector3(2f, 0f, 4f), Quaternion.Euler(new Vector3(0f, 45f, 0f)), 30f);
 		scene.Run(1f, 0.5f);
