@@ -88,6 +88,7 @@ using PelteTo;
 			{
 				feedback = string.Format("WWW Error for Asset {0}: {1}", myWWW.url, myWWW.error);
 				Debug.LogError(myWWW.url + " failed to stream");
+				myWWW.Dispose();
 				state = State.failed;
 			}
 			else if (myWWW.isDone)
@@ -112,6 +113,7 @@ using PelteTo;
 					}
 				}
 				
+				myWWW.Dispose();
 				state = State.reading;
 				
 			}

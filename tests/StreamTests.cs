@@ -83,6 +83,17 @@ public class StreamTests
 	}
 
 	[Fact]
+	public void TheSameCollectionStreamsAgainInANewScene()
+	{
+		string folder = Folder("heart.xml", Data, "heart.lod0", Lod0 + "  Again\n", "heart.lod1", Lod1 + "  Again\n");
+		Heart("", folder, 1).Stream();
+		// Loaded bundles outlive a scene, so each must have been unloaded once its model was made.
+		Scene scene = Heart("", folder, 1);
+		scene.Stream();
+		Assert.Equal(CollectionManager.CACollection.State.ready, scene.collection.state);
+	}
+
+	[Fact]
 	public void Lod1WaitsUntilTheStreamLevelReachesIt()
 	{
 		Scene scene = Heart("", Folder("heart.xml", Data, "heart.lod0", Lod0, "heart.lod1", Lod1), 0);

@@ -278,10 +278,12 @@ namespace PelteTo
 						if (!string.IsNullOrEmpty (currentWWW.error)) {
 								feedback = string.Format ("WWW Error for Asset {0}: {1}", currentWWW.url, currentWWW.error);
 								Debug.LogError (currentAsset.assetBundleFilename + " failed to stream");
+								currentWWW.Dispose ();
 								myCollection.state = CollectionManager.CACollection.State.failed;
 								state = State.failed;
 						} else if (currentWWW.isDone) {
 								assetBundleBytes = currentWWW.bytes;
+								currentWWW.Dispose ();
 								state = State.decryptingAssetBundle;
 								progress = 0f;
 						} else {
@@ -503,8 +505,10 @@ namespace PelteTo
 		
 		private void State_Loaded ()
 				{
-						// Moves to the next LOD level; with none left the collection is marked
-						// ready and this streamer removes itself.
+						// Frees the bundle whose model is made, then moves to the next LOD level;
+						// with none left the collection is marked ready and this streamer removes
+						// itself.
+						createBundleRequest.assetBundle.Unload (false);
 						currentAsset = GetQueuedAssetBundle ();
 						if (currentAsset == null) {
 								myCollection.state = CollectionManager.CACollection.State.ready;
