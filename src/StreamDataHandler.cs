@@ -39,7 +39,6 @@ using PelteTo;
 			
 			myCollection = assetHandler.myCollection;
 			string fileName = myCollection.meta.dataFileName;
-			string collectionDataName = Path.GetFileNameWithoutExtension(fileName);
 			
 			bool streamFromWeb = true;
 			
