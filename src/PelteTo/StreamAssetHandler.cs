@@ -243,11 +243,9 @@ namespace PelteTo
 							
 														BinaryReader reader = new BinaryReader (fs);
 							
-														long fileLength = fs.Length;
-							
 														// The cast limits cached bundles to int.MaxValue
 														// bytes.
-														assetBundleBytes = reader.ReadBytes ((int)fileLength);
+														assetBundleBytes = reader.ReadBytes ((int)fs.Length);
 							
 														reader.Close ();
 														fs.Dispose ();
@@ -308,8 +306,7 @@ namespace PelteTo
 						// plain bundle.
 						if (string.IsNullOrEmpty (keyphrase) || Unity5CreatedModels.Contains(myCollection.collectionName)) {
 								
-								byte[] assetBundleBytesClone = assetBundleBytes;
-								createBundleRequest = AssetBundle.LoadFromMemoryAsync (assetBundleBytesClone);
+								createBundleRequest = AssetBundle.LoadFromMemoryAsync (assetBundleBytes);
 								state = State.makingBundle;
 								
 						} else {
@@ -378,7 +375,7 @@ namespace PelteTo
 						} else {				
 				
 								progress = createBundleRequest.progress;
-								feedback = string.Format ("Making asset bundle");
+								feedback = "Making asset bundle";
 						}
 				}
 
@@ -438,9 +435,9 @@ namespace PelteTo
 												bool specialFound = false;
 												GameObject firstObject = (GameObject)assetBundleRequest.allAssets[0];												
 												
-												if(LoadMethodList.ContainsKey(firstObject.name.ToString())){
-														int num = LoadMethodList[firstObject.name.ToString()].BundleNumToLoad;												
-														Debug.Log("Using preset load method: " + num.ToString());
+												if(LoadMethodList.ContainsKey(firstObject.name)){
+														int num = LoadMethodList[firstObject.name].BundleNumToLoad;												
+														Debug.Log("Using preset load method: " + num);
 														assetBundleChild = (GameObject)Instantiate(assetBundleRequest.allAssets[num]);
 														specialFound = true;
 												}	
@@ -462,7 +459,7 @@ namespace PelteTo
 														foreach(Object o in assetBundleRequest.allAssets){
 																GameObject g = (GameObject)o;																
 																if(g.transform.childCount > 0){
-																		if(g.transform.GetChild(0).transform.localScale.x == 1.0f){
+																		if(g.transform.GetChild(0).localScale.x == 1.0f){
 																				assetBundleChild = (GameObject)Instantiate(o);
 																				specialFound = true;
 																				break;
