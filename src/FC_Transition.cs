@@ -84,13 +84,13 @@ public class FC_Transition : MonoBehaviour
     {
         startState = FocusCamera.use.focusCameraData;
         finishState = (FocusCameraData)notification.data;
-        float speed = 2.0f;
+        float transitionTime = 2.0f;
         
         currentTime = 0f;
         
         DoTransition = true;
         
-        iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", 1, "time", speed, "easetype", easeType, "onupdate", "TweeenUpdate"));
+        iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", 1, "time", transitionTime, "easetype", easeType, "onupdate", "TweeenUpdate"));
     }
 	
 	void TweeenUpdate(float percent)
